@@ -58,7 +58,7 @@ public class EnemyHud : MonoBehaviour
         });
     }
 
-    /// <summary>The game's part: the 2-star marker from level 2 on; huds of destroyed characters removed.</summary>
+    /// <summary>The game's part: its own star marker at level 2; huds of destroyed characters removed.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void UpdateHuds()
     {
@@ -72,7 +72,7 @@ public class EnemyHud : MonoBehaviour
                 continue;
             }
 
-            if (hud?.m_level2 != null) hud.m_level2.gameObject.SetActive(pair.Key.GetLevel() >= 2);
+            if (hud?.m_level2 != null) hud.m_level2.gameObject.SetActive(pair.Key.GetLevel() == 2);
         }
     }
 }

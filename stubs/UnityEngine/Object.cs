@@ -36,6 +36,17 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
+        /// <summary>The copy's root is placed before it wakes.</summary>
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            GameObject source = original is Component c ? c.gameObject : original as GameObject;
+            if (source == null) return Instantiate(original, null);
+            GameObject copy = CloneHierarchy(source, null, position, rotation);
+            return original is Component component
+                ? copy.m_components[source.m_components.IndexOf(component)] as T
+                : copy as T;
+        }
+
         /// <summary>
         /// Copies the original. A GameObject or component copies its whole hierarchy, every
         /// component with its serialized fields; references inside the hierarchy point at the
@@ -44,10 +55,10 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is GameObject go) return CloneHierarchy(go, parent) as T;
+            if (original is GameObject go) return CloneHierarchy(go, parent, null, null) as T;
             if (original is Component component)
             {
-                GameObject copy = CloneHierarchy(component.gameObject, parent);
+                GameObject copy = CloneHierarchy(component.gameObject, parent, null, null);
                 int index = component.gameObject.m_components.IndexOf(component);
                 return copy.m_components[index] as T;
             }
@@ -73,7 +84,7 @@ namespace UnityEngine
         {
         }
 
-        private static GameObject CloneHierarchy(GameObject original, Transform parent)
+        private static GameObject CloneHierarchy(GameObject original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             var map = new Dictionary<Object, Object>();
             GameObject root = CreateShells(original, map, true);
@@ -86,6 +97,8 @@ namespace UnityEngine
             root.name = original.name + "(Clone)";
             root.m_isAsset = false;
             root.transform.SetParent(parent, false);
+            if (position.HasValue) root.transform.position = position.Value;
+            if (rotation.HasValue) root.transform.rotation = rotation.Value;
             root.WakeIfActive();
             return root;
         }
