@@ -923,7 +923,7 @@ namespace LorvoRa.Monsters
                     }
                     if (monsterName == "Draugr_Elite")
                     {
-                        pickedItems.Add(FindItem("attack_kick_unarmed"));
+                        pickedItems.Add(FindItem("attack_kick_unarmed_bal"));
                     }
                     break;
                 case "Vanguard":
@@ -1024,7 +1024,7 @@ namespace LorvoRa.Monsters
                     }
                     if (monsterName == "Draugr_Elite")
                     {
-                        pickedItems.Add(FindItem("attack_kick_unarmed"));
+                        pickedItems.Add(FindItem("attack_kick_unarmed_bal"));
                     }
                     pickedItems.Add(FindItem("right_blade_bal"));
                     pickedItems.Add(FindItem("right_special_bal"));

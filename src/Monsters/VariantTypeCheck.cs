@@ -119,7 +119,7 @@ namespace LorvoRa.Monsters
 			biomeR.Add("Soulshreder", 3);
 			biomeR.Add("Blackblade", 3);
 			biomeR.Add("Soulcalibur", 3);
-			biomeR.Add("Splasher", 30);
+			biomeR.Add("Splasher", 3);
 			biomeR.Add("Pyromancer", 3);
 			biomeR.Add("Cryomancer", 3);
 			biomeR.Add("Thundercaller", 3);

@@ -96,9 +96,9 @@ namespace UnityEngine
 
             root.name = original.name + "(Clone)";
             root.m_isAsset = false;
-            root.transform.SetParent(parent, false);
-            if (position.HasValue) root.transform.position = position.Value;
+            if (position.HasValue) root.transform.localPosition = position.Value;
             if (rotation.HasValue) root.transform.rotation = rotation.Value;
+            root.transform.SetParent(parent, false);
             root.WakeIfActive();
             return root;
         }
