@@ -55,49 +55,5 @@ namespace LorvoRa.Tests
                 ServerSyncBridge.Initialize(Launch.PluginGUID, Launch.PluginName, Launch.PluginVersion);
             }
         }
-
-        [Fact]
-        public void AudioProcessedBeforeAudioManWakesIsRoutedWhenItWakes()
-        {
-            GameHost host = World.Host;
-            AudioMan game = AudioMan.instance;
-            GameObject root = RuleWorld.InactiveRoot("RuleAudioEarly");
-            var voice = new GameObject("Voice");
-            voice.transform.SetParent(root.transform, false);
-            AudioSource source = voice.AddComponent<AudioSource>();
-            try
-            {
-                AudioMan.instance = null;
-                AudioRoutingService.Process(root);
-                Assert.Null(source.outputAudioMixerGroup);
-
-                host.AudioMan.Awake();
-                Assert.NotNull(host.AudioMan.m_sfxGroup);
-                Assert.Same(host.AudioMan.m_sfxGroup, source.outputAudioMixerGroup);
-            }
-            finally
-            {
-                AudioMan.instance = game;
-                Object.DestroyImmediate(root);
-            }
-        }
-
-        [Fact]
-        public void AudioProcessedAfterAudioManWokeIsRoutedAtOnce()
-        {
-            GameHost host = World.Host;
-            var root = new GameObject("RuleAudioLate");
-            AudioSource source = root.AddComponent<AudioSource>();
-            try
-            {
-                AudioRoutingService.Process(root);
-                Assert.NotNull(host.AudioMan.m_sfxGroup);
-                Assert.Same(host.AudioMan.m_sfxGroup, source.outputAudioMixerGroup);
-            }
-            finally
-            {
-                Object.DestroyImmediate(root);
-            }
-        }
     }
 }

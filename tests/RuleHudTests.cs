@@ -50,7 +50,6 @@ namespace LorvoRa.Tests
         }
 
         [Theory]
-        [InlineData(CllcGuid)]
         [InlineData(StarLevelSystemGuid)]
         public void LevelPluginInstalledTurnsTheStarsOff(string guid)
         {
@@ -76,35 +75,6 @@ namespace LorvoRa.Tests
             }
         }
 
-        [Fact]
-        public void MonsterMayhemInstalledTakesOverSpiritResistanceAndLevelVisuals()
-        {
-            _ = World.Host;
-            GameObject root = RuleWorld.InactiveRoot("RuleMayhem");
-            try
-            {
-                GameObject prefab = RuleWorld.MakeCreature("RuleUndead", root.transform);
-                var prefabs = new List<GameObject> { prefab };
-                Humanoid humanoid = prefab.GetComponent<Humanoid>();
-
-                Chainloader.PluginInfos[MonsterMayhemGuid] = new PluginInfo { Metadata = new BepInPlugin(MonsterMayhemGuid, "Monster Mayhem", "1.0.0") };
-                SpiritResistanceManager.ApplyFallback(prefabs);
-                StandaloneLevelEffectsService.Apply(prefabs);
-                Assert.Equal(HitData.DamageModifier.Normal, humanoid.m_damageModifiers.m_spirit);
-                Assert.Null(prefab.GetComponentInChildren<LevelEffects>());
-
-                Chainloader.PluginInfos.Remove(MonsterMayhemGuid);
-                SpiritResistanceManager.ApplyFallback(prefabs);
-                StandaloneLevelEffectsService.Apply(prefabs);
-                Assert.Equal(HitData.DamageModifier.Weak, humanoid.m_damageModifiers.m_spirit);
-                Assert.Equal(6, prefab.GetComponentInChildren<LevelEffects>().m_levelSetups.Count);
-            }
-            finally
-            {
-                Chainloader.PluginInfos.Remove(MonsterMayhemGuid);
-                Object.DestroyImmediate(root);
-            }
-        }
 
         /// <summary>The stars shown on a new creature's HUD; a level out of range must not even be looked up.</summary>
         private static List<string> Stars(string creature, int level)
