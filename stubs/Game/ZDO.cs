@@ -6,13 +6,10 @@ public class ZDO
 {
     private readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
     private readonly Dictionary<string, string> m_strings = new Dictionary<string, string>();
-    private readonly Dictionary<string, int> m_ints = new Dictionary<string, int>();
 
     public void Set(string name, bool value) => m_bools[name] = value;
     public void Set(string name, string value) => m_strings[name] = value;
-    public void Set(string name, int value) => m_ints[name] = value;
 
     public bool GetBool(string name, bool defaultValue = false) => m_bools.TryGetValue(name, out bool value) ? value : defaultValue;
     public string GetString(string name, string defaultValue = "") => m_strings.TryGetValue(name, out string value) ? value : defaultValue;
-    public int GetInt(string name, int defaultValue = 0) => m_ints.TryGetValue(name, out int value) ? value : defaultValue;
 }

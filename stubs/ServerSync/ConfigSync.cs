@@ -57,8 +57,6 @@ internal abstract class CustomSyncedValueBase
 	/// <summary>A local peer owns its values until a server takes over.</summary>
 	public bool localIsOwner = true;
 
-	private object? boxedValue;
-
 	protected CustomSyncedValueBase(ConfigSync configSync, string identifier, Type type, int priority)
 	{
 		Identifier = identifier;
@@ -66,20 +64,5 @@ internal abstract class CustomSyncedValueBase
 		Priority = priority;
 	}
 
-	public event Action<object?>? ValueChanged;
-
-	public object? BoxedValue
-	{
-		get => boxedValue;
-		set
-		{
-			if (Equals(boxedValue, value))
-			{
-				return;
-			}
-
-			boxedValue = value;
-			ValueChanged?.Invoke(value);
-		}
-	}
+	public object? BoxedValue { get; set; }
 }

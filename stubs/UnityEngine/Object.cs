@@ -32,33 +32,26 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => o != null;
-
         public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
         /// <summary>The copy's root is placed before it wakes.</summary>
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            GameObject source = original is Component c ? c.gameObject : original as GameObject;
-            if (source == null) return Instantiate(original, null);
-            GameObject copy = CloneHierarchy(source, null, position, rotation);
-            return original is Component component
-                ? copy.m_components[source.m_components.IndexOf(component)] as T
-                : copy as T;
-        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            Copy(original, null, position, rotation);
 
         /// <summary>
         /// Copies the original. A GameObject or component copies its whole hierarchy, every
         /// component with its serialized fields; references inside the hierarchy point at the
         /// copies. The copy's root is named "&lt;name&gt;(Clone)" and wakes when it is active.
         /// </summary>
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => Copy(original, parent, null, null);
+
+        private static T Copy<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is GameObject go) return CloneHierarchy(go, parent, null, null) as T;
+            if (original is GameObject go) return CloneHierarchy(go, parent, position, rotation) as T;
             if (original is Component component)
             {
-                GameObject copy = CloneHierarchy(component.gameObject, parent, null, null);
+                GameObject copy = CloneHierarchy(component.gameObject, parent, position, rotation);
                 int index = component.gameObject.m_components.IndexOf(component);
                 return copy.m_components[index] as T;
             }
