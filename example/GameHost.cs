@@ -53,9 +53,13 @@ namespace LorvoRa.Start
         {
             Paths.ConfigPath = Path.Combine(configRoot, "BepInEx", "config");
             foreach (string guid in installedGuids)
-                Chainloader.PluginInfos[guid] = new PluginInfo { Metadata = new BepInPlugin(guid, guid, "1.0.0") };
+                Install(guid);
             Chainloader.Start(new[] { Path.Combine(AppContext.BaseDirectory, "LorvoRa.dll") });
         }
+
+        /// <summary>Counts another plug-in as installed.</summary>
+        public static void Install(string guid) =>
+            Chainloader.PluginInfos[guid] = new PluginInfo { Metadata = new BepInPlugin(guid, guid, "1.0.0") };
 
         /// <summary>Step 6: destroying the plug-in's object runs its OnDestroy.</summary>
         public static void UnloadPlugins()
@@ -100,7 +104,7 @@ namespace LorvoRa.Start
             MenuDB = Wake<ObjectDB>("_ObjectDB_menu", db =>
             {
                 db.m_items.AddRange(Items);
-                db.m_recipes.Add(MakeRecipe("Recipe_ShieldWood", Items.Find(i => i.name == "ShieldWood")));
+                db.m_recipes.Add(MakeRecipe(Items.Find(i => i.name == "ShieldWood")));
                 db.m_StatusEffects.Add(MakeStatus("Spirit"));
             });
             report?.Invoke(Counts("menu ObjectDB after Awake", MenuDB));
@@ -203,15 +207,15 @@ namespace LorvoRa.Start
             return item;
         }
 
-        private static Recipe MakeRecipe(string name, GameObject item)
+        public static Recipe MakeRecipe(GameObject item)
         {
             var recipe = ScriptableObject.CreateInstance<Recipe>();
-            recipe.name = name;
+            recipe.name = "Recipe_" + item.name;
             recipe.m_item = item.GetComponent<ItemDrop>();
             return recipe;
         }
 
-        private static StatusEffect MakeStatus(string name)
+        public static StatusEffect MakeStatus(string name)
         {
             var status = ScriptableObject.CreateInstance<StatusEffect>();
             status.name = name;
@@ -219,10 +223,10 @@ namespace LorvoRa.Start
             return status;
         }
 
-        /// <summary>A creature prefab built as the plug-in expects of the game's.</summary>
-        private GameObject MakeCreature(string name)
+        /// <summary>A creature prefab built as the plug-in expects of the game's, under the game's prefabs by default.</summary>
+        public GameObject MakeCreature(string name, Transform parent = null)
         {
-            GameObject prefab = Under(new GameObject(name));
+            GameObject prefab = Child(parent != null ? parent : PrefabRoot.transform, name);
             GameObject visual = Child(prefab.transform, "Visual");
             visual.AddComponent<Animator>();
             Child(visual.transform, name == "Eikthyr" ? "Deer" : "Body").AddComponent<SkinnedMeshRenderer>();
@@ -267,7 +271,7 @@ namespace LorvoRa.Start
             $"{what}: {db.m_items.Count} items, {db.m_recipes.Count} recipes, {db.m_StatusEffects.Count} status effects";
 
         /// <summary>The component is set up on an inactive object, then woken, as a scene object would.</summary>
-        private T Wake<T>(string name, Action<T> setup) where T : Component
+        public T Wake<T>(string name, Action<T> setup) where T : Component
         {
             GameObject go = Track(new GameObject(name));
             go.SetActive(false);

@@ -75,13 +75,13 @@ namespace LorvoRa.Tests
             var lockEntry = JobWorld.Entry<bool>("00 - Server", "Lock Configuration");
             try
             {
-                JobWorld.Install(JobWorld.MonsterMayhem);
+                GameHost.Install(JobWorld.MonsterMayhem);
                 StandaloneLevelEffectsService.Apply(none);
                 SpiritResistanceManager.ApplyFallback(none);
                 GameHost.UnloadPlugins();
                 Assert.Equal(0, JobWorld.PatchedByPlugin());
                 Assert.Throws<InvalidOperationException>(() => ServerSyncBridge.AddConfigEntry(lockEntry));
-                JobWorld.Install(JobWorld.MonsterMayhem);
+                GameHost.Install(JobWorld.MonsterMayhem);
                 string log = World.Capture(() =>
                 {
                     StandaloneLevelEffectsService.Apply(none);

@@ -1,5 +1,4 @@
 using System.Linq;
-using BepInEx;
 using BepInEx.Bootstrap;
 using BepInEx.Configuration;
 using HarmonyLib;
@@ -26,9 +25,6 @@ namespace LorvoRa.Tests
 
         public static int PatchedByPlugin() =>
             Harmony.GetAllPatchedMethods().Count(m => Harmony.GetPatchInfo(m).Owners.Contains(Launch.PluginGUID));
-
-        public static void Install(string guid) =>
-            Chainloader.PluginInfos[guid] = new PluginInfo { Metadata = new BepInPlugin(guid, guid, "1.0.0") };
 
         /// <summary>Unloads the plug-in and boots it again on the given config folder.</summary>
         public static void Reboot(string configRoot)

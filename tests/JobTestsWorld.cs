@@ -27,12 +27,9 @@ namespace LorvoRa.Tests
             dbObject.SetActive(false);
             ObjectDB db = dbObject.AddComponent<ObjectDB>();
             ItemDrop sword = Item(dbObject, "draugr_sword");
-            var recipe = ScriptableObject.CreateInstance<Recipe>();
-            recipe.m_item = sword;
-            var spirit = ScriptableObject.CreateInstance<StatusEffect>();
-            spirit.name = "Spirit";
+            StatusEffect spirit = GameHost.MakeStatus("Spirit");
             db.m_items.Add(sword.gameObject);
-            db.m_recipes.Add(recipe);
+            db.m_recipes.Add(GameHost.MakeRecipe(sword.gameObject));
             db.m_StatusEffects.Add(spirit);
             try
             {
@@ -168,7 +165,7 @@ namespace LorvoRa.Tests
             var prefabs = new List<GameObject> { wolf };
             try
             {
-                JobWorld.Install(JobWorld.MonsterMayhem);
+                GameHost.Install(JobWorld.MonsterMayhem);
                 StandaloneLevelEffectsService.Apply(prefabs);
                 Assert.Equal(2, effects.m_levelSetups.Count);
                 Chainloader.PluginInfos.Remove(JobWorld.MonsterMayhem);
@@ -194,7 +191,7 @@ namespace LorvoRa.Tests
             var prefabs = new List<GameObject> { greydwarf };
             try
             {
-                JobWorld.Install(JobWorld.MonsterMayhem);
+                GameHost.Install(JobWorld.MonsterMayhem);
                 SpiritResistanceManager.ApplyFallback(prefabs);
                 Assert.Equal(HitData.DamageModifier.Normal, humanoid.m_damageModifiers.m_spirit);
                 Chainloader.PluginInfos.Remove(JobWorld.MonsterMayhem);
@@ -347,7 +344,7 @@ namespace LorvoRa.Tests
             Assert.Equal(new[] { "level_3_boss" }, host.ShowHud(host.Spawn("Eikthyr", JobWorld.At(12, 2), 3)));
             try
             {
-                JobWorld.Install(JobWorld.Cllc);
+                GameHost.Install(JobWorld.Cllc);
                 Launch.modDetected = false;
                 Assert.Empty(host.ShowHud(host.Spawn("Skeleton", JobWorld.At(12, 3), 6)));
             }

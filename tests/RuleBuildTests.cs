@@ -65,7 +65,7 @@ namespace LorvoRa.Tests
             try
             {
                 VariantTypeCheck.draugrEliteTypes = new[] { set };
-                GameObject elite = RuleWorld.MakeCreature("Draugr_Elite", root.transform);
+                GameObject elite = World.Host.MakeCreature("Draugr_Elite", root.transform);
                 Launch.itemSetBuilder.CreateItemSets(elite, Launch.modResourceLoader.animatorControllerDraugr, true);
                 string[] items = RuleWorld.Names(RuleWorld.Set(elite.GetComponent<HumanoidRandomizer>().itemSets, set).m_items);
 
@@ -124,7 +124,7 @@ namespace LorvoRa.Tests
             {
                 if (onlyWeight == "") settings.OnlyWeights();
                 else if (onlyWeight != null) settings.OnlyWeights((onlyWeight, 3));
-                GameObject creature = RuleWorld.MakeCreature("Skeleton_Swamps", root.transform);
+                GameObject creature = World.Host.MakeCreature("Skeleton_Swamps", root.transform);
                 Launch.itemSetBuilder.CreateItemSets(creature, Launch.modResourceLoader.animatorController, enabled);
 
                 var randomizer = creature.GetComponent<HumanoidRandomizer>();
@@ -165,17 +165,17 @@ namespace LorvoRa.Tests
                 Assert.Empty(empty.m_recipes);
                 Assert.Empty(empty.m_StatusEffects);
 
-                StatusEffect spirit = Status("Spirit");
+                StatusEffect spirit = GameHost.MakeStatus("Spirit");
                 ObjectDB noAmber = WakeDB(made, db =>
                 {
                     db.m_items.AddRange(host.Items.Where(i => i.name != "Amber"));
-                    db.m_recipes.Add(Recipe(host.Items.Find(i => i.name == "ShieldWood")));
+                    db.m_recipes.Add(GameHost.MakeRecipe(host.Items.Find(i => i.name == "ShieldWood")));
                     db.m_StatusEffects.Add(spirit);
                 });
                 noAmber.CopyOtherDB(noAmber);
                 Launch.databaseAddMethods.AddItems(Launch.modResourceLoader.attackList);
                 Launch.databaseAddMethods.AddStatuseffects(Launch.modResourceLoader.statusEffects);
-                Launch.databaseAddMethods.AddRecipes(new List<Recipe> { Recipe(host.Items.Find(i => i.name == "Amber")) });
+                Launch.databaseAddMethods.AddRecipes(new List<Recipe> { GameHost.MakeRecipe(host.Items.Find(i => i.name == "Amber")) });
 
                 HashSet<string> plugin = PluginItemNames();
                 Assert.DoesNotContain(noAmber.m_items, i => plugin.Contains(i.name));
@@ -198,11 +198,11 @@ namespace LorvoRa.Tests
             var made = new List<GameObject>();
             try
             {
-                StatusEffect spirit = Status("Spirit");
+                StatusEffect spirit = GameHost.MakeStatus("Spirit");
                 ObjectDB db = WakeDB(made, d =>
                 {
                     d.m_items.AddRange(host.Items);
-                    d.m_recipes.Add(Recipe(host.Items.Find(i => i.name == "ShieldWood")));
+                    d.m_recipes.Add(GameHost.MakeRecipe(host.Items.Find(i => i.name == "ShieldWood")));
                     d.m_StatusEffects.Add(spirit);
                 });
                 // The second pass, as when the game copies the menu's database.
@@ -221,8 +221,8 @@ namespace LorvoRa.Tests
                 var trinket = new GameObject("RuleTrinket");
                 trinket.transform.SetParent(holder.transform, false);
                 trinket.AddComponent<ItemDrop>().m_itemData.m_shared.m_name = "$item_ruletrinket";
-                Recipe first = Recipe(trinket);
-                Recipe second = Recipe(trinket);
+                Recipe first = GameHost.MakeRecipe(trinket);
+                Recipe second = GameHost.MakeRecipe(trinket);
                 Launch.databaseAddMethods.AddRecipes(new List<Recipe> { first, second });
                 Launch.databaseAddMethods.AddItems(new List<GameObject> { trinket, trinket });
                 Assert.Contains(first, db.m_recipes);
@@ -243,29 +243,9 @@ namespace LorvoRa.Tests
         /// <summary>A database woken as the game's: filled while inactive, then activated.</summary>
         private static ObjectDB WakeDB(List<GameObject> made, Action<ObjectDB> fill)
         {
-            var go = new GameObject("RuleObjectDB");
-            made.Add(go);
-            go.SetActive(false);
-            ObjectDB db = go.AddComponent<ObjectDB>();
-            fill(db);
-            go.SetActive(true);
+            ObjectDB db = World.Host.Wake("RuleObjectDB", fill);
+            made.Add(db.gameObject);
             return db;
-        }
-
-        private static Recipe Recipe(GameObject item)
-        {
-            var recipe = ScriptableObject.CreateInstance<Recipe>();
-            recipe.name = "Recipe_" + item.name;
-            recipe.m_item = item.GetComponent<ItemDrop>();
-            return recipe;
-        }
-
-        private static StatusEffect Status(string name)
-        {
-            var status = ScriptableObject.CreateInstance<StatusEffect>();
-            status.name = name;
-            status.m_name = "$se_" + name.ToLowerInvariant();
-            return status;
         }
 
         private static void RemoveClonesSince(List<GameObject> before)

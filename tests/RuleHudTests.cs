@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using BepInEx;
 using BepInEx.Bootstrap;
 using LorvoRa.Monsters;
 using LorvoRa.Start;
@@ -59,7 +58,7 @@ namespace LorvoRa.Tests
             bool starLevelSystem = Launch.StarLevelSystemDetected;
             try
             {
-                Chainloader.PluginInfos[guid] = new PluginInfo { Metadata = new BepInPlugin(guid, guid, "1.0.0") };
+                GameHost.Install(guid);
                 Launch.modDetected = false;
 
                 Assert.Empty(host.ShowHud(RuleWorld.Spawn("Draugr", 5)));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BepInEx.Bootstrap;
 using BepInEx.Configuration;
 using LorvoRa.Monsters;
 using UnityEngine;
@@ -19,7 +18,7 @@ namespace LorvoRa.Tests
             get
             {
                 _ = World.Host;
-                return Chainloader.PluginInfos[Launch.PluginGUID].Instance.Config;
+                return JobWorld.Plugin.Config;
             }
         }
 
@@ -75,34 +74,7 @@ namespace LorvoRa.Tests
             return root;
         }
 
-        /// <summary>A skeleton-like creature prefab with stock gear, built as GameHost builds the game's.</summary>
-        public static GameObject MakeCreature(string name, Transform parent)
-        {
-            GameObject prefab = Child(parent, name);
-            GameObject visual = Child(prefab.transform, "Visual");
-            visual.AddComponent<Animator>();
-            Child(visual.transform, "Body").AddComponent<SkinnedMeshRenderer>();
-            prefab.AddComponent<ZNetView>();
-            Humanoid humanoid = prefab.AddComponent<Humanoid>();
-            humanoid.m_name = name.Split('_')[0];
-            humanoid.m_faction = Character.Faction.Undead;
-            humanoid.m_health = 200f;
-            humanoid.m_defaultItems = StockGear.Select(n => World.Host.Items.Find(i => i.name == n)).ToArray();
-            prefab.AddComponent<MonsterAI>().m_minAttackInterval = 1f;
-            VisEquipment equipment = prefab.AddComponent<VisEquipment>();
-            equipment.m_leftHand = Child(visual.transform, "LeftHand").transform;
-            equipment.m_rightHand = Child(visual.transform, "RightHand").transform;
-            return prefab;
-        }
-
         public static readonly string[] StockGear = { "skeleton_sword", "skeleton_bow" };
-
-        private static GameObject Child(Transform parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
     }
 
     /// <summary>Settings a test changes; Restore, called in its finally, puts every old value back.</summary>
