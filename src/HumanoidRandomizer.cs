@@ -534,8 +534,8 @@ namespace LorvoRa
             }
 
           
-            // This writes into the chosen ItemSet object itself, not into a copy.
-            m_humanoid.m_randomSets[0].m_items = parts.ToArray();
+            // A copy of the chosen ItemSet takes the pieces, so the shared set stays as it was.
+            m_humanoid.m_randomSets[0] = new Humanoid.ItemSet { m_name = m_humanoid.m_randomSets[0].m_name, m_items = parts.ToArray() };
 
         }
 
@@ -559,7 +559,7 @@ namespace LorvoRa
             if (npc == null)
             { Debug.LogWarning("Original not found"); return this.m_humanoid.m_name; }
             string normalName = npc.GetComponent<Humanoid>().m_name;
-            if (this.gameObject.name == "Skeleton_Poison") normalName = "Rancid";
+            if (editZnetName(this.gameObject.name) == "Skeleton_Poison") normalName = "Rancid";
                 return normalName;
         }
 

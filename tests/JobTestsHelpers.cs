@@ -71,10 +71,14 @@ namespace LorvoRa.Tests
         public void AddArmorPiecesGivesALevelFourGoblinArmbandLegbandAndHelmet()
         {
             Character goblin = World.Host.Spawn("Goblin", JobWorld.At(15, 0), 4, Heightmap.Biome.Plains);
+            Humanoid.ItemSet picked = ((Humanoid)goblin).m_randomSets[0];
+            GameObject[] pickedItems = picked.m_items;
             goblin.GetComponent<HumanoidRandomizer>().AddArmorPieces();
             IEnumerable<string> armour = ((Humanoid)goblin).m_randomSets[0].m_items
                 .Select(i => i.name).Where(n => n.StartsWith("Goblin") && n != "GoblinLoin");
             Assert.Equal(new[] { "GoblinArmband", "GoblinLegband", "GoblinHelmet" }, armour);
+            // The picked variant set itself keeps its gear; the pieces go on a copy.
+            Assert.Same(pickedItems, picked.m_items);
         }
     }
 }

@@ -144,8 +144,8 @@ namespace LorvoRa.Monsters
             }
             /// <summary>
             /// With six new levels, levels 1-2 use the base object, 3-4 the level-2 object and 5-6
-            /// the level-3 object. For counts other than 6 or 3, level 1 uses level 2's object and
-            /// level 2 uses level 3's object.
+            /// the level-3 object; with three new levels, one level each. For counts other than 6 or 3,
+            /// level 1 uses level 2's object and level 2 uses level 3's object.
             /// </summary>
             private GameObject PickEnabledObject(int maxLevels, int level)
             {
@@ -156,8 +156,8 @@ namespace LorvoRa.Monsters
                 }
                 else if (maxLevels == 3)
                 {
-                    if (level > 3) return _base.enabledObjectLevel3;
-                    if (level > 2) return _base.enabledObjectLevel2;
+                    if (level > 2) return _base.enabledObjectLevel3;
+                    if (level > 1) return _base.enabledObjectLevel2;
                 }
                 else
                 {
