@@ -279,7 +279,7 @@ namespace LorvoRa
         }
 
         [HarmonyPatch(typeof(AudioMan), "Awake")]
-        public static class AudioMan_Awake_Path
+        public static class AudioMan_Awake_Patch
         {
             public static void Postfix(AudioMan __instance)
             {
@@ -288,7 +288,7 @@ namespace LorvoRa
         }
 
         [HarmonyPatch(typeof(Game), "Awake")]
-        public static class Game_Awake_Path
+        public static class Game_Awake_Patch
         {
             public static void Prefix()
             {
@@ -301,7 +301,7 @@ namespace LorvoRa
         }
 
         [HarmonyPatch(typeof(MonsterAI), "Awake")]
-        public static class MonsterAI_Path
+        public static class MonsterAI_Patch
         {
             public static void Postfix(MonsterAI __instance)
             {
@@ -330,7 +330,7 @@ namespace LorvoRa
         }
 
         [HarmonyPatch(typeof(ObjectDB), "CopyOtherDB")]
-        public static class Object_CopyOtherDB_Path
+        public static class ObjectDB_CopyOtherDB_Patch
         {
             /// <summary>
             /// This is the same edit sequence as in the ObjectDB Awake postfix, so it can run on
@@ -359,13 +359,13 @@ namespace LorvoRa
                 }
                 catch (Exception e)
                 {
-                    Debug.LogError("LorvoRa: Object_CopyOtherDB_Path failed\n" + e);
+                    Debug.LogError("LorvoRa: ObjectDB_CopyOtherDB_Patch failed\n" + e);
                 }
             }
         }
 
         [HarmonyPatch(typeof(ObjectDB), "Awake")]
-        public static class ObjectDB_Awake_Path
+        public static class ObjectDB_Awake_Patch
         {
             public static bool hasSpawned;
 
@@ -390,13 +390,13 @@ namespace LorvoRa
                 }
                 catch (Exception e)
                 {
-                    Debug.LogError("LorvoRa: ObjectDB_Awake_Path failed\n" + e);
+                    Debug.LogError("LorvoRa: ObjectDB_Awake_Patch failed\n" + e);
                 }
             }
         }
 
         [HarmonyPatch(typeof(ZNetScene), "Awake")]
-        public static class ZNetScene_Awake_Path
+        public static class ZNetScene_Awake_Patch
         {
             public static void Prefix(ZNetScene __instance)
             {
@@ -499,7 +499,7 @@ namespace LorvoRa
                 }
                 catch (Exception e)
                 {
-                    Debug.LogError("LorvoRa: ZNetScene_Awake_Path failed\n" + e);
+                    Debug.LogError("LorvoRa: ZNetScene_Awake_Patch failed\n" + e);
                 }
             }
         }
