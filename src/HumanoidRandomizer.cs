@@ -129,7 +129,7 @@ namespace LorvoRa
             this.m_monsterAI.m_minAttackInterval = 2f;
             // Runs after the set is chosen, so only null entries in these three arrays are
             // dropped.
-            clearMissingFiles();
+            clearMissingItems();
 
           }
 
@@ -185,7 +185,7 @@ namespace LorvoRa
         }
 
 
-        private void clearMissingFiles()
+        private void clearMissingItems()
         {
             m_humanoid.m_defaultItems = FilterMissing(m_humanoid.m_defaultItems);
             m_humanoid.m_randomArmor = FilterMissing(m_humanoid.m_randomArmor);
@@ -272,26 +272,23 @@ namespace LorvoRa
         private bool validatePrefab()
         {
             // checkingif this is even right prefab to process
-            string[] nameTablet = {"Skeleton" ,"Skeleton_NoArcher", "Skeleton_Poison",
+            string[] prefabNames = {"Skeleton" ,"Skeleton_NoArcher", "Skeleton_Poison",
                 "Draugr",  "Draugr_Elite", "Draugr_Ranged",
                 "Goblin", "GoblinArcher","GoblinShaman" ,
                 
                 "Skeleton_Meadows", "Skeleton_Meadows_noarcher","Skeleton_Swamps","Skeleton_Swamps_noarcher", "Skeleton_Mountains","Skeleton_Mountains_noarcher","Skeleton_DeepNorth" ,"Skeleton_aspect" ,"Skeleton_Friendly"
             };
-            bool flaga = false;
-            foreach (string namePiece in nameTablet)
+            bool matched = false;
+            foreach (string namePiece in prefabNames)
             {
                 if (this.gameObject.name.Contains(namePiece))
                 {
-                    flaga = true; break;
+                    matched = true; break;
                 }
             }
-            if (!flaga) return false;
+            if (!matched) return false;
             // second checkinng
-            string name = this.gameObject.name;
-
-            name = editZnetName(name);
-            return nameTablet.Contains(name);
+            return prefabNames.Contains(editZnetName(this.gameObject.name));
         }
 
 
@@ -317,12 +314,12 @@ namespace LorvoRa
 
         private void setAnimatorControler()
         {
-            Animator n;
             // The first Animator in the hierarchy (the object itself or a child) takes priority
             // over the humanoid's own animator.
-            if ((n = this.gameObject.GetComponentInChildren<Animator>()) != null)
+            Animator childAnimator = this.gameObject.GetComponentInChildren<Animator>();
+            if (childAnimator != null)
             {
-                n.runtimeAnimatorController = sourceAnimator;
+                childAnimator.runtimeAnimatorController = sourceAnimator;
             }
            else  m_animator.runtimeAnimatorController = sourceAnimator;
         }
@@ -543,19 +540,18 @@ namespace LorvoRa
         {
             // The display name becomes the prefab's base name, a space, then m_itemSetSimplified.
             // It is written only when it differs, so repeated calls do not keep appending.
-            if (this.m_humanoid.m_name != (prototyepname() + " " + m_itemSetSimplified))
+            if (this.m_humanoid.m_name != (prototypeName() + " " + m_itemSetSimplified))
             {
-                this.newName = prototyepname() + " " + m_itemSetSimplified;
+                this.newName = prototypeName() + " " + m_itemSetSimplified;
                 this.m_humanoid.m_name = newName;
             }
     }
 
-        private string prototyepname()
+        private string prototypeName()
         {
-            GameObject npc;
             // Falls back to the current display name when no registered prefab matches the
             // stripped name.
-            npc = ZNetScene.instance.m_prefabs.Find((GameObject x) => x.name == editZnetName(this.gameObject.name));
+            GameObject npc = ZNetScene.instance.m_prefabs.Find((GameObject x) => x.name == editZnetName(this.gameObject.name));
             if (npc == null)
             { Debug.LogWarning("Original not found"); return this.m_humanoid.m_name; }
             string normalName = npc.GetComponent<Humanoid>().m_name;

@@ -78,7 +78,7 @@ namespace LorvoRa
                 // load.
                 ServerSyncBridge.Initialize(PluginGUID, PluginName, PluginVersion);
                 RandomizerConfig.Initialize(this);
-                Brivovel.Shared.AudioRoutingService.ConfigureLogging(
+                AudioRoutingService.ConfigureLogging(
                     message => Logger.LogInfo(message),
                     message => Logger.LogWarning(message),
                     message => Logger.LogError(message));
@@ -665,24 +665,24 @@ namespace LorvoRa
 
                 // The name follows "<base>_Variant_<set name>", which GetBaseCreatureName maps
                 // back to the base creature for config lookups.
-                GameObject item = cloneMe(gameObject, gameObject.name + "_Variant_" + itemSet.m_name);
-                if (item == null)
+                GameObject variant = cloneMe(gameObject, gameObject.name + "_Variant_" + itemSet.m_name);
+                if (variant == null)
                 {
                     Debug.LogWarning("Unable to clone: " + gameObject.name);
                     continue;
                 }
 
-                Humanoid humanoid = item.GetComponent<Humanoid>();
+                Humanoid humanoid = variant.GetComponent<Humanoid>();
                 if (humanoid == null)
                 {
-                    Debug.LogWarning("LorvoRa: No Humanoid on cloned variant " + item.name);
+                    Debug.LogWarning("LorvoRa: No Humanoid on cloned variant " + variant.name);
                     continue;
                 }
 
                 // The variant's default items become this item set's items.
                 humanoid.m_defaultItems = itemSet.m_items;
 
-                HumanoidRandomizer variantController = item.GetComponent<HumanoidRandomizer>();
+                HumanoidRandomizer variantController = variant.GetComponent<HumanoidRandomizer>();
                 if (variantController != null)
                 {
                     // Destroyed at once, because the clone is used as a template right away. The
@@ -719,7 +719,7 @@ namespace LorvoRa
                     }
                 }
 
-                newPrefabList.Add(item);
+                newPrefabList.Add(variant);
             }
 
             Debug.LogWarning("Generated variants: " + newPrefabList.Count.ToString());

@@ -415,9 +415,9 @@ namespace LorvoRa.Monsters
                 return;
             }
 
-            foreach (Humanoid.ItemSet i in list)
+            foreach (Humanoid.ItemSet itemSet in list)
             {
-                if (i.m_name == null || i.m_name == "")
+                if (itemSet.m_name == null || itemSet.m_name == "")
                 {
                     Debug.LogWarning("No set name: " + gameObject.name);
                     continue;
@@ -426,7 +426,7 @@ namespace LorvoRa.Monsters
                 // Clone names follow "<monster>_Variant_<set>", for example
                 // "Draugr_Variant_Brute". Two sets with the same m_name on one monster would give
                 // clones with the same name.
-                GameObject clone = Launch.cloneMe(gameObject, gameObject.name + "_Variant_" + i.m_name);
+                GameObject clone = Launch.cloneMe(gameObject, gameObject.name + "_Variant_" + itemSet.m_name);
                 if (clone == null)
                 {
                     Debug.LogWarning("Unable to clone: " + gameObject.name);
@@ -445,7 +445,7 @@ namespace LorvoRa.Monsters
 
                 // The clone shares the set's m_items array rather than copying it, so a later
                 // change to one shows in the other.
-                human.m_defaultItems = i.m_items;
+                human.m_defaultItems = itemSet.m_items;
                 // Each clone copies the source monster, which now carries the HumanoidRandomizer
                 // added in CreateItemSets. Removing it leaves the variant with only the set
                 // assigned above. DestroyImmediate makes the removal take effect now rather than
@@ -464,7 +464,7 @@ namespace LorvoRa.Monsters
                     human.m_name = "Rancid";
                 }
 
-                human.m_name = human.m_name + " " + i.m_name;
+                human.m_name = human.m_name + " " + itemSet.m_name;
                 var ani = clone.GetComponentInChildren<Animator>();
                 if (ani == null)
                 {
@@ -481,7 +481,7 @@ namespace LorvoRa.Monsters
                 // Only the names listed here get a non-zero weaponStance. Every other set,
                 // including two-handed ones such as Reaper or Blackblade, uses 0. The value is
                 // written on the clone's animator after its controller is assigned.
-                switch (i.m_name)
+                switch (itemSet.m_name)
                 {
                     case "Sailor":
                     case "Bonebreaker":
@@ -518,29 +518,29 @@ namespace LorvoRa.Monsters
         /// </summary>
         private void ClearEq(GameObject gameObject)
         {
-           var gmObj = gameObject.GetComponent<Humanoid>();
-           if (gmObj == null)
+           var humanoid = gameObject.GetComponent<Humanoid>();
+           if (humanoid == null)
            {
                Debug.LogWarning("Unable to clear equipment; Humanoid missing on: " + gameObject.name);
                return;
            }
 
-           gmObj.m_defaultItems = new GameObject[] { };
+           humanoid.m_defaultItems = new GameObject[] { };
 
            if (gameObject.name == "GoblinShaman")
            {
                var ls = new List<GameObject>();
                ls.Add(FindItem("GoblinShaman_Headdress_antlers"));
                ls.Add(FindItem("GoblinShaman_Headdress_feathers"));
-               gmObj.m_randomArmor = ls.ToArray();
+               humanoid.m_randomArmor = ls.ToArray();
            }
-           gmObj.m_randomShield = new GameObject[] { };
-           gmObj.m_randomWeapon = new GameObject[] { };
-            gmObj.m_randomSets = new Humanoid.ItemSet[] { };
+           humanoid.m_randomShield = new GameObject[] { };
+           humanoid.m_randomWeapon = new GameObject[] { };
+            humanoid.m_randomSets = new Humanoid.ItemSet[] { };
             var unarmed = FindItem("attack_punch_bal");
             if (unarmed != null)
             {
-                gmObj.m_unarmedWeapon = unarmed.GetComponent<ItemDrop>();
+                humanoid.m_unarmedWeapon = unarmed.GetComponent<ItemDrop>();
             }
             else
             {
@@ -594,8 +594,8 @@ namespace LorvoRa.Monsters
 
         private Humanoid.ItemSet CreateSet(string setName, string monsterName)
         {
-            var struh = new Humanoid.ItemSet();
-            struh.m_name = setName;
+            var itemSet = new Humanoid.ItemSet();
+            itemSet.m_name = setName;
 
             var pickedItems = new List<GameObject>();
 
@@ -1259,8 +1259,8 @@ namespace LorvoRa.Monsters
                     usableItems.Add(item);
                 }
             }
-            struh.m_items = usableItems.ToArray();
-            return struh;
+            itemSet.m_items = usableItems.ToArray();
+            return itemSet;
         }
 
         /// <summary>

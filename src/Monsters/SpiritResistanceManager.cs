@@ -40,9 +40,9 @@ namespace LorvoRa.Monsters
 
             int applied = 0;
 
-            for (int prefab = 0; prefab < prefabs.Count; prefab++)
+            for (int i = 0; i < prefabs.Count; i++)
             {
-                GameObject currentPrefab = prefabs[prefab];
+                GameObject currentPrefab = prefabs[i];
 
                 // The player prefab also has a Humanoid component and is skipped by exact name.
                 if (currentPrefab == null ||
