@@ -10,7 +10,7 @@ namespace LorvoRa.Networking
     /// </summary>
     internal static class ServerSyncBridge
     {
-        private static object _syncObject;
+        private static ConfigSync _configSync;
 
         internal static void Initialize(string pluginGuid, string displayName, string version)
         {
@@ -21,7 +21,7 @@ namespace LorvoRa.Networking
                 MinimumRequiredVersion = version,
                 ModRequired = true
             };
-            _syncObject = sync;
+            _configSync = sync;
         }
 
         internal static void AddLockingConfigEntry(ConfigEntry<bool> entry)
@@ -39,12 +39,12 @@ namespace LorvoRa.Networking
 
         internal static void Reset()
         {
-            _syncObject = null;
+            _configSync = null;
         }
 
         private static ConfigSync GetSync()
         {
-            ConfigSync sync = _syncObject as ConfigSync;
+            ConfigSync sync = _configSync;
             if (sync == null)
             {
                 throw new InvalidOperationException("ServerSyncBridge used before initialization.");
